@@ -79,9 +79,12 @@ public class GameManager : MonoBehaviour {
 	public void Replay (){
 		// Reread because SetDead may have stored a new best.
 		BestScore = PlayerPrefs.GetFloat ("BestScore");
+		StartCoinsCount = PlayerPrefs.GetInt ("CoinCount");
+		MetersScore = 0;
+		CoinsCount = 0;
+		dontSpawnEnemies = false;
 		Destroy (GameObject.Find ("GamePrefab(Clone)"));
-		Instantiate (GamePrefab);
-		Transform _PlayerTemp = transform.Find ("GamePrefab(Clone)");
+		Transform _PlayerTemp = Instantiate (GamePrefab).transform;
 		_Player = _PlayerTemp.transform.FindChild ("Player").gameObject;
 		MetersScoreUiText.gameObject.SetActive (true);
 		ButtonMenu.SetActive (true);
