@@ -109,6 +109,7 @@ public static class Host
         if (shown.GetComponent<Text>() is Text text) screen.Append(" \"").Append(text.text?.Replace("\n", "\\n")).Append('"');
         if (shown.GetComponent<Toggle>() is Toggle toggle) screen.Append(toggle.isOn ? " [on]" : " [off]");
         if (shown.GetComponent<Button>() is Button button) screen.Append(button.interactable ? " [button]" : " [button, disabled]");
+        if (shown.GetComponent<HorizontalScrollSnap>() is HorizontalScrollSnap snap) screen.Append(" (").Append(snap.pages).Append(" pages)");
         if (shown.GetComponent<MonoBehaviour>()?.GetType().GetMethod("FixedUpdate", BindingFlags.Instance | BindingFlags.NonPublic) != null)
             screen.Append(" at ").Append(shown.transform.position);
         screen.AppendLine();

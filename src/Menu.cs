@@ -294,31 +294,32 @@ public class Menu : MonoBehaviour
         //Для каждой детали есть свой список. Такой же, что и в DressUp
 
         #region Stylish Removal
-        foreach (Transform child in _wheelsList.transform)
+        // Each list is walked over a copy of its children, since removing one shifts those after it.
+        foreach (Transform child in _wheelsList.transform.Cast<Transform>().ToArray())
         {
             // Default items are kept, not recreated, because the inventory loop below only builds
             // items for names stored in "inv".
             if (child.name != "bike.wheel.default")
             {
-                // Destroy is deferred to the end of the frame, so removed children still sit under
-                // the list until then.
-                Destroy(child.gameObject);
+                // Destroy would wait for the end of the frame and leave the old items under the list
+                // when the scroll snaps are initialised below, so they go at once.
+                DestroyImmediate(child.gameObject);
             }
         }
 
-        foreach (Transform child in _framesList.transform)
+        foreach (Transform child in _framesList.transform.Cast<Transform>().ToArray())
         {
             if (child.name != "bike.frame.default")
             {
-                Destroy(child.gameObject);
+                DestroyImmediate(child.gameObject);
             }
         }
 
-        foreach (Transform child in _bracersList.transform)
+        foreach (Transform child in _bracersList.transform.Cast<Transform>().ToArray())
         {
             if (child.name != "char.bracers.default")
             {
-                Destroy(child.gameObject);
+                DestroyImmediate(child.gameObject);
             }
         }
         #endregion

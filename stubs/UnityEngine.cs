@@ -41,7 +41,10 @@ namespace UnityEngine
             return (T)(Object)copy;
         }
 
-        public static void Destroy(Object obj) => ((GameObject)obj).transform.Detach();
+        /// <summary>As in Unity, the object goes at the end of the frame; DestroyImmediate takes it at once.</summary>
+        public static void Destroy(Object obj) => Engine.destroyed.Add(obj);
+
+        public static void DestroyImmediate(Object obj) => (obj as GameObject)?.transform.Detach();
 
         public static Object FindObjectOfType(Type type) =>
             Engine.Active().SelectMany(o => o.components).FirstOrDefault(type.IsInstanceOfType);
@@ -131,6 +134,8 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
+        public int childCount => children.Count;
+
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public void SetAsFirstSibling()
@@ -166,6 +171,7 @@ namespace UnityEngine
         public static (string name, Action build)[] scenes = new (string, Action)[0];
         public static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<(IEnumerator routine, float wait)> routines = new List<(IEnumerator, float)>();
+        internal static readonly List<Object> destroyed = new List<Object>();
 
         /// <summary>A prefab is an asset: it stays outside the scene until it is instantiated.</summary>
         public static void MakePrefab(GameObject prefab) => roots.Remove(prefab);
@@ -185,7 +191,8 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame of dt seconds: Start for each behaviour not started yet, then FixedUpdate and
-        /// Update, then the coroutines whose WaitForSeconds has passed in scaled time.
+        /// Update, then the coroutines whose WaitForSeconds has passed in scaled time; last, what was
+        /// destroyed goes.
         /// </summary>
         public static void Step(float dt)
         {
@@ -204,6 +211,8 @@ namespace UnityEngine
             foreach (var (routine, wait) in waiting)
                 if (wait > Time.deltaTime) routines.Add((routine, wait - Time.deltaTime));
                 else Resume(routine);
+            destroyed.ForEach(Object.DestroyImmediate);
+            destroyed.Clear();
         }
 
         internal static void Resume(IEnumerator routine)

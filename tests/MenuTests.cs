@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
 using Xunit;
 
 public class MenuTests : Session
@@ -110,6 +111,10 @@ public class MenuTests : Session
         Assert.NotNull(GameObject.Find("FramesList").transform.Find("bike.frame.blue"));
         Assert.Contains(">0 coins", Find<Text>("CoinCountLabel").text);
         Assert.False(Find<Button>("OpenCrateButton").interactable);
+        // A second crate rebuilds lists that already hold skin items: the snap counts only the new ones.
+        PlayerPrefs.SetInt("CoinCount", 100);
+        Run("Menu.OpenCrate 1");
+        Assert.Equal(GameObject.Find("FramesList").transform.childCount, Find<HorizontalScrollSnap>("FramesSnap").pages);
     }
 
     [Theory]
