@@ -84,8 +84,7 @@ public class GameManager : MonoBehaviour {
 		CoinsCount = 0;
 		dontSpawnEnemies = false;
 		Destroy (GameObject.Find ("GamePrefab(Clone)"));
-		Transform _PlayerTemp = Instantiate (GamePrefab).transform;
-		_Player = _PlayerTemp.transform.FindChild ("Player").gameObject;
+		_Player = Instantiate (GamePrefab).transform.FindChild ("Player").gameObject;
 		MetersScoreUiText.gameObject.SetActive (true);
 		ButtonMenu.SetActive (true);
 		ButtonPause.SetActive (true);
@@ -96,8 +95,7 @@ public class GameManager : MonoBehaviour {
 		// The double-coin offer needs collected coins, a ready rewarded video and AdvCount exactly
 		// 3.
 		if (CoinsCount != 0 && Advertisement.IsReady ("rewardedVideo")) {
-			int ShowDoubleChance = PlayerPrefs.GetInt ("AdvCount");
-			if (ShowDoubleChance == 3) {
+			if (PlayerPrefs.GetInt ("AdvCount") == 3) {
 				DoubleCoinButton.SetActive (true);
 			}
 		}
@@ -154,7 +152,6 @@ public class GameManager : MonoBehaviour {
 			FailMenuText.text = "SCORE:\n<I><color=#FFD965FF>" + ((int)MetersScore) + " M</color></I>\n\nBest:\n<i><color=#FFD965FF>" + ((int)BestScore) + " M</color></i>\n\nCollected:\n<i><color=#acff53>" + CoinsCount*2 + " coins</color></i>\nTotal:\n<i><color=#acff53>" + PlayerPrefs.GetInt ("CoinCount") + " coins</color></i>";
 			if (MetersScore > BestScore) {
 				FailMenuText.text = "NEW BEST SCORE:\n<color=#FFD965FF><I>" + ((int)MetersScore) + " M</I></color>\n\nPrevious:\n<i><color=#FFD965FF>" + ((int)BestScore) + " M</color></i>\n\nCollected:\n<i><color=#acff53>" + CoinsCount*2 + " coins</color></i>\nTotal:\n<i><color=#acff53>" + PlayerPrefs.GetInt ("CoinCount") + " coins</color></i>";
-				break;
 			}
 			break;
 		case ShowResult.Failed:
