@@ -196,28 +196,25 @@ public class Menu : MonoBehaviour
 
     public void ChangeSettings()
     {
-        {
-        bool status = true;
-        bool MusicStatus = MusicToggle.GetComponent<Toggle>().isOn;
+        bool isOn = MusicToggle.GetComponent<Toggle>().isOn;
         // The stored 0/1 values must match what CheckGameOptions reads back.
-        if (MusicStatus == false)
+        if (isOn == false)
         {
             PlayerPrefs.SetInt("DisableMusic", 0);
         }
-        else if (MusicStatus == status)
+        else if (isOn == true)
         {
             PlayerPrefs.SetInt("DisableMusic", 1);
         }
-        MusicStatus = ShadersToggle.GetComponent<Toggle>().isOn;
-        if (MusicStatus == false)
+        isOn = ShadersToggle.GetComponent<Toggle>().isOn;
+        if (isOn == false)
         {
             PlayerPrefs.SetInt("LowShaders", 0);
         }
-        else if (MusicStatus == status)
+        else if (isOn == true)
         {
             PlayerPrefs.SetInt("LowShaders", 1);
         }
-    }
     }
 
     void Update()
@@ -261,11 +258,9 @@ public class Menu : MonoBehaviour
             default:
                 break;
         }
-        int i = 0;
-        i = QualitySettings.GetQualityLevel();
         // Labels only react to levels 0, 3 and 5. Any other current level leaves the previous
         // labels as they were.
-        switch (i)
+        switch (QualitySettings.GetQualityLevel())
         {
             case 0:
                 lowGraphicsButton.text = ">>LOW GRAPHICS<<";
@@ -345,7 +340,7 @@ public class Menu : MonoBehaviour
                     {
                         case "frame":
 
-                            _skinItem = Instantiate(_skinListPrefab, _framesList.gameObject.transform, false) as GameObject;
+                            _skinItem = Instantiate(_skinListPrefab, _framesList.gameObject.transform, false);
 
                             if (ColorUtility.TryParseHtmlString("#" + skin.quality, out _qualityColor))
                             {
@@ -362,7 +357,7 @@ public class Menu : MonoBehaviour
 
                         case "wheel":
 
-                            _skinItem = Instantiate(_skinListPrefab, _wheelsList.gameObject.transform, false) as GameObject;
+                            _skinItem = Instantiate(_skinListPrefab, _wheelsList.gameObject.transform, false);
 
                             if (ColorUtility.TryParseHtmlString("#" + skin.quality, out _qualityColor))
                             {
@@ -376,7 +371,7 @@ public class Menu : MonoBehaviour
 
                         case "bracers":
 
-                            _skinItem = Instantiate(_skinListPrefab, _bracersList.gameObject.transform, false) as GameObject;
+                            _skinItem = Instantiate(_skinListPrefab, _bracersList.gameObject.transform, false);
 
                             if (ColorUtility.TryParseHtmlString("#" + skin.quality, out _qualityColor))
                             {
@@ -535,17 +530,17 @@ public class Menu : MonoBehaviour
         // Rich text tag; the label needs rich text enabled for the colour to show instead of the
         // raw tag.
         CoinCountLabel.text = "YOU HAVE\n" + "<color=#FFD965FF>" + PlayerPrefs.GetInt("CoinCount") + " coins</color>";
-        foreach (GameObject @object in OpenCrateButton)
+        foreach (GameObject crateButton in OpenCrateButton)
         {
             // Each crate button is enabled only while the balance covers CasePrice. Call this
             // after every change to CoinCount.
             if (PlayerPrefs.GetInt("CoinCount") < CasePrice)
             {
-                @object.GetComponent<Button>().interactable = false;
+                crateButton.GetComponent<Button>().interactable = false;
             }
             else
             {
-                @object.GetComponent<Button>().interactable = true;
+                crateButton.GetComponent<Button>().interactable = true;
             }
         }
     }
@@ -662,7 +657,7 @@ public class Menu : MonoBehaviour
         Debug.Log("<color=#FFD965FF>SAVE SKIN:</color> " + sname);
         //Сохраняем в любом случае, даже, если новый прибудет или же дубликат
         _skins.Clear();
-        bool allowSaving = false;
+        bool alreadyOwned = false;
         //Проявляем окно выпавшего скина
         OpenCrateWindow.SetActive(true);
         //Загружаем все имеющиеся скины (модели и изображения)
@@ -672,7 +667,7 @@ public class Menu : MonoBehaviour
         int bonus = 0;
         DupeIcon.SetActive(false);
 
-        Sprite coinicon = Resources.Load<Sprite>("icon/icon_coin");
+        Sprite dupeSprite = Resources.Load<Sprite>("icon/icon_coin");
         string name = string.Empty;
 
         // checkDuplicate is set once the owned skin is found in the container.
@@ -685,16 +680,16 @@ public class Menu : MonoBehaviour
                 if (curr == sname)
                 {
                     Debug.Log("ALREADY HAVE. " + sname);
-                    // allowSaving set to true marks a duplicate. The save branch below only runs
+                    // alreadyOwned set to true marks a duplicate. The save branch below only runs
                     // while it is still false.
-                    allowSaving = true;
+                    alreadyOwned = true;
                     foreach (var skin in _container.skins)
                     {
                         if (skin._name == sname)
                         {
                             // For a duplicate, the skin's own icon goes to DupeIcon. The main icon
                             // shows a coin.
-                            coinicon = Resources.Load<Sprite>("icon/skins/" + skin._name);
+                            dupeSprite = Resources.Load<Sprite>("icon/skins/" + skin._name);
                             name = "<color=#" + skin.quality + ">" + skin.fullname + "</color>";
                             switch (skin.quality)
                             {
@@ -722,7 +717,7 @@ public class Menu : MonoBehaviour
             }
         }
 
-        if (allowSaving == false)
+        if (alreadyOwned == false)
         {
             //Перебираем сохранённые скины в общем списке, после чего записываем их в порядке сортировки в списки у пользователя
             //Далее проигрываем звук и меняем цвет плашки в окне "открыть кейс"
@@ -781,7 +776,7 @@ public class Menu : MonoBehaviour
                 }
             }
         }
-        else if (allowSaving == true)
+        else if (alreadyOwned == true)
         {
             Color _color = new Color();
             // Duplicates always use a white fade, whatever the rarity.
@@ -797,7 +792,7 @@ public class Menu : MonoBehaviour
             Sprite _coin = Resources.Load<Sprite>("icon/icon_coin");
             OpenCrateIcon.GetComponent<Image>().sprite = _coin;
             DupeIcon.SetActive(true);
-            DupeIcon.GetComponent<Image>().sprite = coinicon;
+            DupeIcon.GetComponent<Image>().sprite = dupeSprite;
         }
         // The lists and the coin state are rebuilt after every grant, duplicate or not, so both
         // reflect the new inventory and balance.
